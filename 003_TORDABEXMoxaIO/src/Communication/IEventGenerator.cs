@@ -1,5 +1,3 @@
-using QConnect.Common;
-using QConnect.Definitions;
 using QConnect.Entities;
 using TORDABEX.MoxaIO.Configuration;
 using TORDABEX.MoxaIO.Definitions;

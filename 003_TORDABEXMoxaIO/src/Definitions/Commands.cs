@@ -1,5 +1,4 @@
 using TORDABEX.Common;
-using VideoOS.Platform.Messaging;
 
 namespace TORDABEX.MoxaIO.Definitions
 {
