@@ -8,13 +8,13 @@ namespace TORDABEX.MoxaIO.Configuration
     /// </summary>
     public class MoxaModel : IMoxaModel
     {
-        private static readonly Dictionary<MoxaModelCodes, MoxaModel> models = new Dictionary<MoxaModelCodes, MoxaModel>()
+        private static readonly Dictionary<MoxaModelCodes, MoxaModel> models = new[]
         {
-            { MoxaModelCodes.E1210, new MoxaModel(MoxaModelCodes.E1210, "ioLogik E1210, 16 digital inputs", 16, 0, MoxaCommunicationTypes.Api, MoxaOutputTypes.Digital) },
-            { MoxaModelCodes.E1211, new MoxaModel(MoxaModelCodes.E1211, "ioLogik E1211, 16 digital outputs", 0, 16, MoxaCommunicationTypes.Api, MoxaOutputTypes.Digital) },
-            { MoxaModelCodes.E1214, new MoxaModel(MoxaModelCodes.E1214, "ioLogik E1214, 6 digital inputs and 6 relays", 6, 6, MoxaCommunicationTypes.Api, MoxaOutputTypes.Relay) },
-            { MoxaModelCodes.E2210, new MoxaModel(MoxaModelCodes.E2210, "ioLogik E2210, 12 digital inputs and 8 digital outputs", 12, 8, MoxaCommunicationTypes.Cgi, MoxaOutputTypes.Digital) }
-        };
+            new MoxaModel(MoxaModelCodes.E1210, "ioLogik E1210, 16 digital inputs", 16, 0, MoxaCommunicationTypes.Api, MoxaOutputTypes.Digital),
+            new MoxaModel(MoxaModelCodes.E1211, "ioLogik E1211, 16 digital outputs", 0, 16, MoxaCommunicationTypes.Api, MoxaOutputTypes.Digital),
+            new MoxaModel(MoxaModelCodes.E1214, "ioLogik E1214, 6 digital inputs and 6 relays", 6, 6, MoxaCommunicationTypes.Api, MoxaOutputTypes.Relay),
+            new MoxaModel(MoxaModelCodes.E2210, "ioLogik E2210, 12 digital inputs and 8 digital outputs", 12, 8, MoxaCommunicationTypes.Cgi, MoxaOutputTypes.Digital)
+        }.ToDictionary(model => model.ModelCode);
 
         private MoxaModel(MoxaModelCodes modelCode, string description, int inputsCount, int outputsCount, MoxaCommunicationTypes communicationType, MoxaOutputTypes outputType)
         {
