@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using VideoOS.Platform;
-using VideoOS.Platform.Messaging;
-using VideoOS.Platform.Client;
 using VideoOS.Platform.Data;
 using TORDABEX.MoxaIO.Common;
 

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Linq.Expressions;
 using VideoOS.Platform;
 using VideoOS.Platform.Admin;
-using VideoOS.Platform.Client;
-using VideoOS.Platform.Messaging;
 using VideoOS.Platform.Data;
 using MoxaIOMonitor.Properties;
 using TORDABEX.MoxaIO.License;
@@ -259,12 +257,12 @@ namespace MoxaIOMonitor.Admin
         public override List<VideoOS.Platform.Item> GetItems()
         {
             // A null parent returns items of this manager's kind regardless of parent.
-            return VideoOS.Platform.Configuration.Instance.GetItemConfigurations(MoxaIOMonitorDefinition.MoxaIOMonitorPluginId, null, _kind);
+            return VideoOS.Platform.Configuration.Instance.GetItemConfigurations(MoxaIOMonitorDefinition.MoxaIOMonitorPluginId, null, _kind).ConvertAll<Item>(item => new IODeviceItem(item));
         }
 
         public override List<Item> GetItems(Item parentItem)
         {
-            return VideoOS.Platform.Configuration.Instance.GetItemConfigurations(MoxaIOMonitorDefinition.MoxaIOMonitorPluginId, parentItem, _kind);
+            return VideoOS.Platform.Configuration.Instance.GetItemConfigurations(MoxaIOMonitorDefinition.MoxaIOMonitorPluginId, parentItem, _kind).ConvertAll<Item>(item => new IODeviceItem(item));
         }
 
         public override Item GetItem(FQID fqid)

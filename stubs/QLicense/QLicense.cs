@@ -1,6 +1,6 @@
 // Stand-in for the QLicense library (an outside licensing library that no registry serves here).
-// It holds only the members that the licence entity and its label attribute use. It makes no
-// licence and no key, and it verifies none.
+// It holds only the members that the licence entity, its label attribute and the licence manager use.
+// It makes no licence and no key, and it accepts none.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -58,6 +58,18 @@ namespace QLicense
                 byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "|" + appName));
                 return BitConverter.ToString(hash, 0, 16).Replace("-", "");
             }
+        }
+
+        /// <summary>
+        /// Reads a licence of the given entity type from a licence file's text. A licence is only
+        /// good with its vendor's signature, which this stand-in cannot verify, so it accepts none:
+        /// it gives no entity, INVALID and the reason.
+        /// </summary>
+        public static LicenseEntity ParseLicense(Type licenseType, string licenseText, out LicenseStatus status, out string validationMsg)
+        {
+            status = LicenseStatus.INVALID;
+            validationMsg = "The licence's signature cannot be verified.";
+            return null;
         }
     }
 
