@@ -61,7 +61,10 @@ namespace VideoOS.Platform
     /// </summary>
     public class Configuration
     {
-        private readonly Dictionary<Guid, List<Item>> itemsByPlugin = new Dictionary<Guid, List<Item>>();
+        /// <summary>
+        /// Each stored item with the id of the plug-in it belongs to.
+        /// </summary>
+        private readonly List<KeyValuePair<Guid, Item>> items = new List<KeyValuePair<Guid, Item>>();
 
         public static Configuration Instance { get; } = new Configuration();
 
@@ -70,22 +73,18 @@ namespace VideoOS.Platform
         /// </summary>
         public void SaveItemConfiguration(Guid pluginId, Item item)
         {
-            lock (itemsByPlugin)
+            lock (items)
             {
                 DeleteItemConfiguration(pluginId, item);
-                itemsByPlugin[pluginId].Add(item);
+                items.Add(new KeyValuePair<Guid, Item>(pluginId, item));
             }
         }
 
         public void DeleteItemConfiguration(Guid pluginId, Item item)
         {
-            lock (itemsByPlugin)
+            lock (items)
             {
-                if (!itemsByPlugin.ContainsKey(pluginId))
-                {
-                    itemsByPlugin[pluginId] = new List<Item>();
-                }
-                itemsByPlugin[pluginId].RemoveAll(stored => stored.FQID.ObjectId == item.FQID.ObjectId);
+                items.RemoveAll(stored => stored.Key == pluginId && stored.Value.FQID.ObjectId == item.FQID.ObjectId);
             }
         }
 
@@ -94,15 +93,10 @@ namespace VideoOS.Platform
         /// </summary>
         public List<Item> GetItemConfigurations(Guid pluginId, Item parentItem, Guid kind)
         {
-            lock (itemsByPlugin)
+            lock (items)
             {
-                List<Item> items;
-                if (!itemsByPlugin.TryGetValue(pluginId, out items))
-                {
-                    return new List<Item>();
-                }
-                return items.Where(item => item.FQID.Kind == kind
-                    && (parentItem == null || item.FQID.ParentId == parentItem.FQID.ObjectId)).ToList();
+                return items.Where(stored => stored.Key == pluginId && stored.Value.FQID.Kind == kind
+                    && (parentItem == null || stored.Value.FQID.ParentId == parentItem.FQID.ObjectId)).Select(stored => stored.Value).ToList();
             }
         }
 
