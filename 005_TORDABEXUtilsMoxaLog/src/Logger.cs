@@ -10,7 +10,7 @@ namespace TORDABEX.UtilsMoxa.Log
     /// <summary>
     /// Static-only logging facade: every call can go to up to three sinks (the host callback,
     /// log4net, the Windows event log), each in its own try block so one failing sink never stops
-    /// the others. The dictionaries are plain Dictionary instances with no locking.
+    /// the others. The dictionaries are plain Dictionary instances, locked where a log call fills them.
     /// </summary>
     public class Logger
     {
@@ -124,6 +124,7 @@ namespace TORDABEX.UtilsMoxa.Log
         /// </summary>
         private static EventLog GetEventLog(Type source)
         {
+            lock (_eventLogs)
             if (_eventLogs.ContainsKey(source.Name))
             {
                 return _eventLogs[source.Name];
@@ -152,13 +153,16 @@ namespace TORDABEX.UtilsMoxa.Log
         /// </summary>
         private static ILog GetLog4netLogger(Type type)
         {
-            if (!_log4netLogs.ContainsKey(type.Name))
+            lock (_log4netLogs)
             {
-                var log = LogManager.GetLogger(type);
-                _log4netLogs.Add(type.Name, log);
-            }
+                if (!_log4netLogs.ContainsKey(type.Name))
+                {
+                    var log = LogManager.GetLogger(type);
+                    _log4netLogs.Add(type.Name, log);
+                }
 
-            return _log4netLogs[type.Name];
+                return _log4netLogs[type.Name];
+            }
         }
 
         /// <summary>

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using TORDABEX.UtilsMoxa.Log;
 using Xunit;
 
@@ -39,6 +42,20 @@ namespace TORDABEX.MoxaIO.Tests
 
             using (var reader = new StreamReader(new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                 Assert.Contains("INFO TORDABEX.MoxaIO.Tests.LoggerTests written by log4net", reader.ReadToEnd());
+        }
+
+        [Fact]
+        public void ManyThreadsLogForNewTypesAtOnce()
+        {
+            var failures = new ConcurrentQueue<string>();
+            Logger.LogInMilestone(true, (isError, where, text) => { if (text.Contains("Error in LogDebug")) failures.Enqueue(text); });
+            Type[] types = typeof(object).Assembly.GetTypes();
+            var start = new ManualResetEventSlim();
+            Thread[] threads = Enumerable.Range(0, 2).Select(i => new Thread(() => { start.Wait(); Array.ForEach(types, type => Logger.LogDebug(type, "first")); })).ToArray();
+            Array.ForEach(threads, thread => thread.Start());
+            start.Set();
+            Assert.All(threads, thread => Assert.True(thread.Join(30000)));
+            Assert.Empty(failures);
         }
 
         [Fact]

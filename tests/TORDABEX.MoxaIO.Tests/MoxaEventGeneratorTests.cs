@@ -77,6 +77,8 @@ namespace TORDABEX.MoxaIO.Tests
             Assert.Equal("Event:InputActivated:" + device + ":1", channels[1]);
             Assert.Equal("Event:OutputDeactivated:" + device + ":" + (settings.OutputsCount - 1), channels.Last());
 
+            generator.Stop();
+            generator.Start();
             module.InputStatus[2] = 1;
             Assert.Equal("Event:InputActivated:" + device + ":2", Next());
             Assert.Null(Next(2500));

@@ -86,11 +86,13 @@ namespace TORDABEX.MoxaIO.Communication
 
         /// <summary>
         /// Calling Start again replaces the token source and task without stopping the earlier
-        /// loop.
+        /// loop. After Stop, Start resumes polling; the stopped loop ends on its own token.
         /// </summary>
         public void Start()
         {
+            StopProcessing = false;
             cts = new CancellationTokenSource();
+            CancellationToken token = cts.Token;
             // Start the monitoring Task object.
             task = Task.Factory.StartNew(() =>
             {
@@ -100,9 +102,9 @@ namespace TORDABEX.MoxaIO.Communication
 
                 int noResponseCount = 0;
 
-                // The loop runs until StopProcessing is set; the cancellation token only keeps a
-                // not-yet-started task from running and is never checked inside the loop.
-                while (!StopProcessing)
+                // The loop runs until StopProcessing is set or its own token is cancelled, so a
+                // loop stopped before a new Start does not run on beside the new one.
+                while (!StopProcessing && !token.IsCancellationRequested)
                 {
                     try
                     {
@@ -192,7 +194,7 @@ namespace TORDABEX.MoxaIO.Communication
                         Logger.LogException(this.GetType(), ex, true);
                     }
                 }
-            }, cts.Token);
+            }, token);
         }
 
         /// <summary>
@@ -533,7 +535,7 @@ namespace TORDABEX.MoxaIO.Communication
         }
 
         /// <summary>
-        /// Read by the polling loop without synchronisation and set by Stop.
+        /// Read by the polling loop without synchronisation, set by Stop and cleared by Start.
         /// </summary>
         public bool StopProcessing { get; set; }
     }
