@@ -125,25 +125,27 @@ namespace TORDABEX.UtilsMoxa.Log
         private static EventLog GetEventLog(Type source)
         {
             lock (_eventLogs)
-            if (_eventLogs.ContainsKey(source.Name))
             {
-                return _eventLogs[source.Name];
-            }
-            else
-            {
-                bool sourceExists = EventLog.SourceExists(source.Name);
-                if (!sourceExists)
+                if (_eventLogs.ContainsKey(source.Name))
                 {
-                    EventLog.CreateEventSource(source.Name, EVENT_LOG_NAME);
+                    return _eventLogs[source.Name];
                 }
+                else
+                {
+                    bool sourceExists = EventLog.SourceExists(source.Name);
+                    if (!sourceExists)
+                    {
+                        EventLog.CreateEventSource(source.Name, EVENT_LOG_NAME);
+                    }
 
-                var eventLog = new EventLog();
-                eventLog.Source = source.Name;
-                eventLog.Log = EVENT_LOG_NAME;
+                    var eventLog = new EventLog();
+                    eventLog.Source = source.Name;
+                    eventLog.Log = EVENT_LOG_NAME;
 
-                _eventLogs.Add(source.Name, eventLog);
+                    _eventLogs.Add(source.Name, eventLog);
 
-                return eventLog;
+                    return eventLog;
+                }
             }
         }
 
