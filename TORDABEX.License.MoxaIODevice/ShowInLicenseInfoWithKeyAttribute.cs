@@ -12,11 +12,11 @@ namespace TORDABEX.License.MoxaIODevice
             _formatType = dataFormatType;
             // The label is looked up in resources by key; a missing or empty entry shows the key
             // itself, e.g. "ValidDaysKey".
-            String dateDisplayAs = Resources.ResourceManager.GetString(displayAsKey);
-            if (String.IsNullOrEmpty(dateDisplayAs))
+            String resourceDisplayAs = Resources.ResourceManager.GetString(displayAsKey);
+            if (String.IsNullOrEmpty(resourceDisplayAs))
                 _displayAs = displayAsKey;
             else
-                _displayAs = dateDisplayAs;
+                _displayAs = resourceDisplayAs;
         }
     }
 }

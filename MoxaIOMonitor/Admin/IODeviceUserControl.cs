@@ -137,7 +137,7 @@ namespace MoxaIOMonitor.Admin
         internal void ShowSaveProgress(MoxaIODeviceItemSaverState state)
         {
             if (saveProgressForm != null)
-                saveProgressForm.Updateprogress(state);
+                saveProgressForm.UpdateProgress(state);
         }
 
         /// <summary>

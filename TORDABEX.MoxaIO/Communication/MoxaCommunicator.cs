@@ -123,16 +123,16 @@ namespace TORDABEX.MoxaIO.Communication
                         // connection state depends only on outputs.
                         if (inputsCount > 0)
                         {
-                            string respone;
+                            string response;
                             switch (MoxaCommunicationType)
                             {
                                 case MoxaCommunicationTypes.Api:
-                                    respone = GetInputOrOutputStatus_Rest(diStatusRequest);
+                                    response = GetInputOrOutputStatus_Rest(diStatusRequest);
                                     try
                                     {
                                         // Malformed JSON is logged and leaves the response null,
                                         // which counts as a missed poll.
-                                        diStatusResponse = JsonConvert.DeserializeObject<DiStatusResponse>(respone);
+                                        diStatusResponse = JsonConvert.DeserializeObject<DiStatusResponse>(response);
                                     }
                                     catch (Exception exJson)
                                     {
@@ -142,8 +142,8 @@ namespace TORDABEX.MoxaIO.Communication
                                 case MoxaCommunicationTypes.Cgi:
                                     // This builds the CGI query again instead of reusing
                                     // diStatusRequest, although both produce the same text.
-                                    respone = GetInputOrOutputStatus_Cgi(GetCgiStatusRequest(DI_CGI_STATUS_REQUEST, inputsCount));
-                                    diStatusResponse = ConvertCgiInputResponse(respone);
+                                    response = GetInputOrOutputStatus_Cgi(GetCgiStatusRequest(DI_CGI_STATUS_REQUEST, inputsCount));
+                                    diStatusResponse = ConvertCgiInputResponse(response);
                                     break;
                                 default:
                                     throw new ArgumentException("Invalid value for parameter", "MoxaCommunicationType");
@@ -363,7 +363,7 @@ namespace TORDABEX.MoxaIO.Communication
             cts.Cancel();
         }
 
-        #region GETd
+        #region GETs
 
         private string GetInputOrOutputStatus_Rest(string resource)
         {
@@ -459,15 +459,15 @@ namespace TORDABEX.MoxaIO.Communication
                 return null;
             }
 
-            OutputStatusResponse diStatus = new OutputStatusResponse() { slot = 0, io = new Io() { digitalOutput = new List<Do>() } };
+            OutputStatusResponse doStatusResponse = new OutputStatusResponse() { slot = 0, io = new Io() { digitalOutput = new List<Do>() } };
 
             string[] rows = cgiResponse.Split(new string[] { "<br>" }, StringSplitOptions.None).Where(e => !string.IsNullOrWhiteSpace(e)).ToArray();
 
             foreach (var row in rows)
             {
-                diStatus.io.digitalOutput.Add(new Do() { doIndex = int.Parse(row.Substring(9, 2)), doStatus = int.Parse(row.Substring(12, 1)), doMode = 0 });
+                doStatusResponse.io.digitalOutput.Add(new Do() { doIndex = int.Parse(row.Substring(9, 2)), doStatus = int.Parse(row.Substring(12, 1)), doMode = 0 });
             }
-            return diStatus;
+            return doStatusResponse;
         }
 
         public event EventHandler<CustomEventArgs> EventTriggered;

@@ -28,7 +28,7 @@ namespace TORDABEX.UtilsMoxa.Log
         /// Set only through LogInMilestone. The bool argument is true for errors, exceptions and
         /// fatals, false for info.
         /// </summary>
-        private static Action<bool, string, string> _milestonLogMethod;
+        private static Action<bool, string, string> _milestoneLogMethod;
 
         /// <summary>
         /// Starts enabled with no callback, so until LogInMilestone is called every
@@ -41,7 +41,7 @@ namespace TORDABEX.UtilsMoxa.Log
         public static void LogInMilestone(bool enableLog, Action<bool, string, string> milestoneLogMethod)
         {
             _logInMilestone = enableLog;
-            _milestonLogMethod = milestoneLogMethod;
+            _milestoneLogMethod = milestoneLogMethod;
         }
 
         public static bool LogInEventViewer
@@ -220,12 +220,12 @@ namespace TORDABEX.UtilsMoxa.Log
             {
                 try
                 {
-                    if (_milestonLogMethod == null)
+                    if (_milestoneLogMethod == null)
                     {
                         LogException(typeof(Logger), new Exception("Can't log into Milestone, it isn't initialized"));
                     }
                     else
-                        _milestonLogMethod(false, WHERE, source.ToString() + " - " + message);
+                        _milestoneLogMethod(false, WHERE, source.ToString() + " - " + message);
                 }
                 catch (Exception exception)
                 {
@@ -276,12 +276,12 @@ namespace TORDABEX.UtilsMoxa.Log
             {
                 try
                 {
-                    if (_milestonLogMethod == null)
+                    if (_milestoneLogMethod == null)
                     {
                         LogException(typeof(Logger), new Exception("Can't log into Milestone, it isn't initialized"));
                     }
                     else
-                        _milestonLogMethod(true, WHERE, source.ToString() + " - " + message);
+                        _milestoneLogMethod(true, WHERE, source.ToString() + " - " + message);
                 }
                 catch (Exception exception)
                 {
@@ -335,9 +335,9 @@ namespace TORDABEX.UtilsMoxa.Log
             {
                 try
                 {
-                    if (_milestonLogMethod != null)
+                    if (_milestoneLogMethod != null)
                     {
-                        _milestonLogMethod(true, WHERE, source.ToString() + " - " + message);
+                        _milestoneLogMethod(true, WHERE, source.ToString() + " - " + message);
                     }
                 }
                 catch (Exception)
@@ -379,12 +379,12 @@ namespace TORDABEX.UtilsMoxa.Log
             {
                 try
                 {
-                    if (_milestonLogMethod == null)
+                    if (_milestoneLogMethod == null)
                     {
                         LogException(typeof(Logger), new Exception("Can't log into Milestone, it isn't initialized"));
                     }
                     else
-                        _milestonLogMethod(true, WHERE, source.ToString() + " - FATAL - " + message);
+                        _milestoneLogMethod(true, WHERE, source.ToString() + " - FATAL - " + message);
                 }
                 catch (Exception exception)
                 {

@@ -163,7 +163,7 @@ namespace TORDABEX.MoxaIO.Tests
             var saver = new MoxaIODeviceItemSaver(box, null, null, control);
 
             var form = new SaveProgressForm(saver);
-            form.Updateprogress(new MoxaIODeviceItemSaverState { Percentage = 5, Message = "Saving Gate" });
+            form.UpdateProgress(new MoxaIODeviceItemSaverState { Percentage = 5, Message = "Saving Gate" });
             Assert.Equal("05% - Saving Gate" + Environment.NewLine, form.Controls[0].Text);
             form.Show();
             form.Close(true);

@@ -37,7 +37,7 @@ namespace MoxaIOMonitor.Admin.ItemsUserControls
         /// This method is called to update the form with the progress messages and values.
         /// </summary>
         /// <param name="state">Updated state</param>
-        internal void Updateprogress(MoxaIODeviceItemSaverState state)
+        internal void UpdateProgress(MoxaIODeviceItemSaverState state)
         {
             // The "00" format pads to at least two digits, so 5 shows as "05" and 100 stays "100".
             // AppendText keeps earlier lines and scrolls to the newest.
