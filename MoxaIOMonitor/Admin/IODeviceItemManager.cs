@@ -128,8 +128,7 @@ namespace MoxaIOMonitor.Admin
         /// <returns>Generated UserControl to support user information input when adding item</returns>
         public override System.Windows.Forms.UserControl GenerateAddUserControl(VideoOS.Platform.Item parentItem, VideoOS.Platform.FQID suggestedFQID)
         {
-            IODeviceAddUserControl userControl = new IODeviceAddUserControl();
-            return userControl;
+            return new IODeviceAddUserControl();
         }
 
         /// <summary>

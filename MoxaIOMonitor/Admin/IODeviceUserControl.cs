@@ -97,7 +97,7 @@ namespace MoxaIOMonitor.Admin
                 msg = UIMessagesAndLabels.MSG_NAME_EMPTY;
             else if (!IPAddress.TryParse(txtIPAddress.Text, out address))
                 msg = UIMessagesAndLabels.MSG_IPADDRESS_INVALID;
-            else if (!int.TryParse(txtPort.Text, out port) || port < 1 || port > 65535)
+            else if (!int.TryParse(txtPort.Text, out port) || port < 1 || port > IPEndPoint.MaxPort)
                 msg = UIMessagesAndLabels.MSG_PORT_INVALID;
             else if (cmbModel.SelectedItem == null)
                 msg = UIMessagesAndLabels.MSG_MODEL_MISSING;

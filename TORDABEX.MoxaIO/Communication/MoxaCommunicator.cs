@@ -394,15 +394,13 @@ namespace TORDABEX.MoxaIO.Communication
             restRequest.AddHeader("Accept", "vdn.dac.v1");
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddParameter("application/json", json, ParameterType.RequestBody);
-            IRestResponse response = restClient.Execute(restRequest);
-            return response;
+            return restClient.Execute(restRequest);
         }
 
         private IRestResponse SetOutputParameter_Cgi(string resource)
         {
             var restRequest = new RestRequest(resource, Method.GET);
-            IRestResponse response = restClient.Execute(restRequest);
-            return response;
+            return restClient.Execute(restRequest);
         }
         #endregion
 

@@ -132,8 +132,7 @@ namespace TORDABEX.UtilsMoxa.Log
                 }
                 else
                 {
-                    bool sourceExists = EventLog.SourceExists(source.Name);
-                    if (!sourceExists)
+                    if (!EventLog.SourceExists(source.Name))
                     {
                         EventLog.CreateEventSource(source.Name, EVENT_LOG_NAME);
                     }
