@@ -18,7 +18,7 @@ namespace TORDABEX.MoxaIO.Configuration
     }
 
     /// <summary>
-    /// Enumeration for the supported moxa communincation types either Api or CGI.
+    /// Enumeration for the supported moxa communication types, either Api or CGI.
     /// </summary>
     public enum MoxaCommunicationTypes
     {
@@ -36,7 +36,7 @@ namespace TORDABEX.MoxaIO.Configuration
     }
 
     /// <summary>
-    /// Interface represending all moxa model descirptors.
+    /// Interface representing all moxa model descriptors.
     /// </summary>
     public interface IMoxaModel
     {

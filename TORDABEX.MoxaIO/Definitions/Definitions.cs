@@ -3,7 +3,7 @@ using TORDABEX.Common;
 namespace TORDABEX.MoxaIO.Definitions
 {
     /// <summary>
-    /// Enumeration for the returned value of a input of moxa source.
+    /// Enumeration for the kinds of moxa source.
     /// </summary>
     public enum SourceTypes
     {
@@ -17,7 +17,7 @@ namespace TORDABEX.MoxaIO.Definitions
 
 
     /// <summary>
-    /// Enumeration for the additional being returned of an event of moxa source.
+    /// Enumeration for the settings keys of a moxa item.
     /// </summary>
     public enum MoxaIOSettingsKey
     {
@@ -37,7 +37,7 @@ namespace TORDABEX.MoxaIO.Definitions
     }
 
     /// <summary>
-    /// Enumeration for the events of of moxa source.
+    /// Enumeration for the events of a moxa source.
     /// </summary>
     public enum MoxaEvents
     {
