@@ -408,14 +408,14 @@ namespace TORDABEX.MoxaIO.Communication
         /// Joins one query per channel with "&amp;", e.g. two inputs give
         /// "/getParam.cgi?DIStatus_00=?&amp;DIStatus_01=?". A count of 0 leaves only the prefix.
         /// </summary>
-        public string GetCgiStatusRequest(string statusRequest, int inputCount)
+        public string GetCgiStatusRequest(string statusRequest, int channelCount)
         {
             StringBuilder sbStatusRequest = new StringBuilder();
             sbStatusRequest.Append(CGI_GET_PARAM);
-            for (int i = 0; i < inputCount; i++)
+            for (int i = 0; i < channelCount; i++)
             {
                 sbStatusRequest.AppendFormat(statusRequest, i.ToString("00"));
-                if (i < inputCount - 1)
+                if (i < channelCount - 1)
                 {
                     sbStatusRequest.Append("&");
                 }
